@@ -276,7 +276,9 @@ public class AdsManager : MonoBehaviour, IRewardedVideoAdListener, AdsPlacement
 
 	public void ShowMyChartBoost()
 	{
-		// Does not check AdsRemoved.
+		if (PlayerPrefs.GetInt ("AdsRemoved") == 1)
+			return;
+
 		if (Chartboost.hasInterstitial(CBLocation.Default)) 
 		{
 			Chartboost.showInterstitial(CBLocation.Default);
@@ -343,6 +345,8 @@ public class AdsManager : MonoBehaviour, IRewardedVideoAdListener, AdsPlacement
 	private void purchaseSucceededEvent(Purchase purchase)
 	{
 		UnityEngine.Debug.Log("purchaseSucceededEvent: " + purchase.Sku);
+		if (purchase.Sku == Constants.SKU_RemoveAdd)
+			PlayerPrefs.SetInt("AdsRemoved", 1);
 		if (OnPurchaseSucceedCallBack != null)
 			OnPurchaseSucceedCallBack (purchase.Sku);
 		// Refreshes _inventory through queryInventorySucceededEvent after the callback has run.

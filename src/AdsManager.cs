@@ -89,6 +89,7 @@ public class AdsManager : MonoBehaviour, IRewardedVideoAdListener, AdsPlacement
 		OpenIABEventManager.purchaseFailedEvent -= purchaseFailedEvent;
 		OpenIABEventManager.consumePurchaseSucceededEvent -= consumePurchaseSucceededEvent;
 		OpenIABEventManager.consumePurchaseFailedEvent -= consumePurchaseFailedEvent;
+		Chartboost.didCloseInterstitial -= Chartboost_didCloseInterstitial;
 	}
 
 	void Start()
@@ -216,6 +217,7 @@ public class AdsManager : MonoBehaviour, IRewardedVideoAdListener, AdsPlacement
 		Chartboost.setAutoCacheAds(true);
 		Chartboost.cacheInterstitial(CBLocation.Default);
 		Chartboost.cacheRewardedVideo(CBLocation.Default);
+		Chartboost.didCloseInterstitial -= Chartboost_didCloseInterstitial;
 		Chartboost.didCloseInterstitial += Chartboost_didCloseInterstitial;
 	}
 	

@@ -7,7 +7,7 @@ using OnePF;
 using UnityEngine;
 using Xunit;
 
-// The jobs as a user runs them: the built example, fed typed lines.
+// The manager as a user runs it: the built example, fed typed lines.
 public class ExampleTests
 {
 	static string Run(string input, string appkey = "app", string appID = "id", string signature = "sig", string base64Key = "key")
@@ -86,7 +86,7 @@ public class ExampleTests
 	}
 }
 
-// The jobs that need the store to pay or a second AdsManager, in this process's one scene.
+// What needs the store to pay or a second AdsManager, in this process's one scene.
 public class SceneTests
 {
 	static readonly StringWriter log = new StringWriter();
